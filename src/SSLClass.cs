@@ -540,7 +540,7 @@ namespace SSLInterface
                 {
                     if (client.Connected)
                     {
-                        WebSocketClient.WEBSOCKET_RESULT_CODES retCode = WebSocketClient.WEBSOCKET_RESULT_CODES.WEBSOCKET_CLIENT_SUCCESS;
+                        WebSocketClient.WEBSOCKET_RESULT_CODES retCode = client.Disconnect();
 
                         if (retCode == WebSocketClient.WEBSOCKET_RESULT_CODES.WEBSOCKET_CLIENT_SUCCESS)
                         {
