@@ -330,7 +330,7 @@ namespace SSLInterface
         public int vMeetingStartTime;
         public int vMeetingEndTime;
         public int vMeetingCurrentTimestamp;
-        public UInt16 vMeetingPIN;
+        public int vMeetingPIN;
         public UInt16 vMeetingState;
         public UInt16 vmSessionDataCount;
         #endregion
@@ -964,7 +964,7 @@ namespace SSLInterface
             vMeetingStartTime = vmSessionData[nIndex - 1].StartTime;
             vMeetingEndTime = vmSessionData[nIndex - 1].EndTime;
             vMeetingState = vmSessionData[nIndex - 1].State;
-            vMeetingPIN = Convert.ToUInt16(vmSessionData[nIndex - 1].Pin);
+            vMeetingPIN = vmSessionData[nIndex - 1].Pin;
         }
 
         public int CurrentTimestamp()

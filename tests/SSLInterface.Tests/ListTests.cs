@@ -104,7 +104,7 @@ namespace SSLInterface.Tests
         public void vMeetingJSON_ReadsSessionsWithAnEmptyOrganizer()
         {
             SSLClass ssl = new SSLClass();
-            ushort nCount = ssl.vMeetingJSON("""[{"organizer":"[]","private":true,"id":"s1","subject":"Review","start":1700000000,"end":1700003600,"pin":1234,"state":1},{"organizer":{"email":"b@c","name":"Bea"},"private":false,"id":"s2"}]""");
+            ushort nCount = ssl.vMeetingJSON("""[{"organizer":"[]","private":true,"id":"s1","subject":"Review","start":1700000000,"end":1700003600,"pin":1234,"state":1},{"organizer":{"email":"b@c","name":"Bea"},"private":false,"id":"s2","pin":123456}]""");
 
             Assert.Equal(2, nCount);
             ssl.vMeetingRefresh(1);
@@ -113,6 +113,7 @@ namespace SSLInterface.Tests
             ssl.vMeetingRefresh(2);
             Assert.Equal("Bea", ssl.vMeetingOrganizer);
             Assert.Equal(0, ssl.vMeetingPrivate);
+            Assert.Equal(123456, ssl.vMeetingPIN);
         }
 
         [Fact]
